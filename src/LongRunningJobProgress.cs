@@ -1,0 +1,22 @@
+using System.Runtime.Serialization;
+
+namespace Lordetro.Em2s.Configuration.Common;
+
+/// <summary>
+/// Snapshot of job progress; Operation describes the current step.
+/// </summary>
+[DataContract(Name = "LongRunningJobProgress", Namespace = "http://schemas.ondeosystems.com/configuration/1.0.0")]
+public sealed class LongRunningJobProgress
+{
+    public LongRunningJobProgress(decimal value, string operation)
+    {
+        this.Value = value;
+        this.Operation = operation;
+    }
+
+    [DataMember]
+    public decimal Value { get; }
+
+    [DataMember]
+    public string Operation { get; }
+}
