@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 namespace Lordetro.Em2s.Configuration.Common
 {

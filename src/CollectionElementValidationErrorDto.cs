@@ -1,4 +1,4 @@
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 namespace Lordetro.Em2s.Configuration.Common
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 namespace Lordetro.Em2s.Configuration.Common
 {

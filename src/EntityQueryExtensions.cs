@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using FendaVia.Em2s;
-using FendaVia.Em2s.Metadata;
+using RallavikSystems.Em2s;
+using RallavikSystems.Em2s.Metadata;
 
 namespace Lordetro.Em2s.Configuration.Common
 {
@@ -10,7 +10,7 @@ namespace Lordetro.Em2s.Configuration.Common
     /// </summary>
     public static class EntityQueryExtensions
     {
-        public static EntityQueryDto ConvertToEntityQuery(this EntityCriteria entityCriteria)
+        public static EntityQueryDto ConvertToEntityQuery(this EntityCriteria entityCriteria, IModelMetadata modelMetadata)
         {
             var query = new EntityQueryDto { 
                 VersionId = entityCriteria.VersionId,
@@ -28,7 +28,7 @@ namespace Lordetro.Em2s.Configuration.Common
             // rather than empty.
             if (entityCriteria.Types?.Count > 0)
             {
-                query.DataContractFullNames = entityCriteria.Types.ToArray();
+                query.DataContractFullNames = entityCriteria.Types.Select(type => modelMetadata.GetTypeMetadata(type).DataContractFullName).ToArray();
             }
 
             if (entityCriteria.Properties?.Count > 0)

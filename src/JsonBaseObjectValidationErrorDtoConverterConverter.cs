@@ -1,6 +1,6 @@
 using System;
 using Newtonsoft.Json.Linq;
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 namespace Lordetro.Em2s.Configuration.Common
 {
@@ -12,8 +12,8 @@ namespace Lordetro.Em2s.Configuration.Common
     {
         protected override BaseObjectValidationErrorDto Create(Type objectType, Newtonsoft.Json.Linq.JObject jObject)
         {
-            ValidationHelper.IsNotNull(objectType, nameof(objectType));
-            ValidationHelper.IsNotNull(jObject, nameof(jObject));
+            ArgumentValidation.IsNotNull(objectType, nameof(objectType));
+            ArgumentValidation.IsNotNull(jObject, nameof(jObject));
 
             // A missing "discriminator" field makes this throw, because the value is read as an
             // int.

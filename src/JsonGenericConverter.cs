@@ -33,7 +33,7 @@ namespace Lordetro.Em2s.Configuration.Common
 		/// </returns>
 		public override bool CanConvert(Type objectType)
 		{
-			ValidationHelper.IsNotNull(objectType, nameof(objectType));
+			ArgumentValidation.IsNotNull(objectType, nameof(objectType));
 			return typeof(T).IsAssignableFrom(objectType);
 		}
 
@@ -49,8 +49,8 @@ namespace Lordetro.Em2s.Configuration.Common
 		/// <exception cref="ArgumentNullException">The specified type is not implemented</exception>
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
-			ValidationHelper.IsNotNull(reader, nameof(reader));
-			ValidationHelper.IsNotNull(serializer, nameof(serializer));
+			ArgumentValidation.IsNotNull(reader, nameof(reader));
+			ArgumentValidation.IsNotNull(serializer, nameof(serializer));
 			var jsonObject = JObject.Load(reader);
 			var instance = this.Create(objectType, jsonObject);
 			if (instance == null)
@@ -68,7 +68,7 @@ namespace Lordetro.Em2s.Configuration.Common
 		/// <exception cref="ArgumentNullException">serializer is null</exception>
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
-			ValidationHelper.IsNotNull(serializer, nameof(serializer));
+			ArgumentValidation.IsNotNull(serializer, nameof(serializer));
 			serializer.Serialize(writer, value);
 		}
 	}

@@ -30,7 +30,7 @@ namespace Lordetro.Em2s.Configuration.Common
 		/// <exception cref="ArgumentNullException"><paramref name="serializer"/> is <see langword="null"/>.</exception>
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            ValidationHelper.IsNotNull(serializer, nameof(serializer));
+            ArgumentValidation.IsNotNull(serializer, nameof(serializer));
             return LocalizableString.FromString(serializer.Deserialize<string>(reader));
         }
 
@@ -43,7 +43,7 @@ namespace Lordetro.Em2s.Configuration.Common
 		/// <exception cref="ArgumentNullException"><paramref name="serializer"/> is <see langword="null"/>.</exception>
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            ValidationHelper.IsNotNull(serializer, nameof(serializer));
+            ArgumentValidation.IsNotNull(serializer, nameof(serializer));
             serializer.Serialize(writer, ((LocalizableString)value)?.Value);
         }
     }

@@ -9,7 +9,7 @@ internal sealed class LongRunningJobContext : ILongRunningOperationContext
 {
     public LongRunningJobContext(IProgress progress)
     {
-        ValidationHelper.IsNotNull(progress, nameof(progress));
+        ArgumentValidation.IsNotNull(progress, nameof(progress));
         this.Progress = progress;
     }
 

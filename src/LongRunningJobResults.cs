@@ -15,8 +15,8 @@ public class LongRunningJobResults<T>
     /// </summary>
     public LongRunningJobResults(LongRunningOperationState state, T result, Exception exception, LongRunningJobProgress progress)
     {
-        RallavikSystems.Em2s.ValidationHelper.IsDefined(state, "state");
-        RallavikSystems.Em2s.ValidationHelper.IsNotNull(progress, "progress");
+        ArgumentValidation.IsDefined(state, "state");
+        ArgumentValidation.IsNotNull(progress, "progress");
 
         this.State = state;
         this.Results = result;

@@ -35,7 +35,7 @@ public sealed class LongRunningQueue : IDisposable
 
     public LongRunningJob Execute(Func<ILongRunningOperationContext, object> body)
     {
-        ValidationHelper.IsNotNull(body, nameof(body));
+        ArgumentValidation.IsNotNull(body, nameof(body));
         this.CheckObjectState();
 
         var operationTask = new LongRunningOperationTask(this, body);
@@ -46,7 +46,7 @@ public sealed class LongRunningQueue : IDisposable
 
     public LongRunningJob Execute(Action<ILongRunningOperationContext> body)
     {
-        ValidationHelper.IsNotNull(body, nameof(body));
+        ArgumentValidation.IsNotNull(body, nameof(body));
 
         // Wraps the action so it yields a null result, then reuses the function overload.
         return this.Execute(ActionToFunc.Create(body));
@@ -54,7 +54,7 @@ public sealed class LongRunningQueue : IDisposable
 
     public LongRunningJobResults<T> Wait<T>(Guid id)
     {
-        RallavikSystems.Em2s.ValidationHelper.IsValidId(id, nameof(id));
+        ArgumentValidation.IsValidId(id, nameof(id));
         this.CheckObjectState();
 
         if (!this.tasks.TryGetValue(id, out var ltask))
@@ -143,8 +143,8 @@ public sealed class LongRunningQueue : IDisposable
 
         public LongRunningOperationTask(LongRunningQueue manager, Func<LongRunningJobContext, object> body)
         {
-            RallavikSystems.Em2s.ValidationHelper.IsNotNull(manager, nameof(manager));
-            RallavikSystems.Em2s.ValidationHelper.IsNotNull(body, nameof(body));
+            ArgumentValidation.IsNotNull(manager, nameof(manager));
+            ArgumentValidation.IsNotNull(body, nameof(body));
 
             this.manager = manager;
             this.body = body;
@@ -235,7 +235,7 @@ public sealed class LongRunningQueue : IDisposable
 
         private void OnEndTask(Task task)
         {
-            ValidationHelper.IsNotNull(task, nameof(task));
+            ArgumentValidation.IsNotNull(task, nameof(task));
 
             this.progressEvent.Set();
         }
@@ -246,7 +246,7 @@ public sealed class LongRunningQueue : IDisposable
 
             public ReportProgress(LongRunningOperationTask task)
             {
-                ValidationHelper.IsNotNull(task, nameof(task));
+                ArgumentValidation.IsNotNull(task, nameof(task));
                 this.task = task;
             }
 
@@ -268,20 +268,20 @@ public sealed class LongRunningQueue : IDisposable
 
         private ActionToFunc(Action<ILongRunningOperationContext> body)
         {
-            ValidationHelper.IsNotNull(body, nameof(body));
+            ArgumentValidation.IsNotNull(body, nameof(body));
             this.body = body;
         }
 
         public static Func<ILongRunningOperationContext, object> Create(Action<ILongRunningOperationContext> body)
         {
-            ValidationHelper.IsNotNull(body, nameof(body));
+            ArgumentValidation.IsNotNull(body, nameof(body));
 
             return new ActionToFunc(body).Body;
         }
 
         private object Body(ILongRunningOperationContext context)
         {
-            ValidationHelper.IsNotNull(context, nameof(context));
+            ArgumentValidation.IsNotNull(context, nameof(context));
             this.body(context);
             return null;
         }

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 namespace Lordetro.Em2s.Configuration.Common
 {

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 namespace Lordetro.Em2s.Configuration.Common
 {

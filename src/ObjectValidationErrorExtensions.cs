@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration;
+using RallavikSystems.Em2s;
+using RallavikSystems.Em2s.Configuration;
 
 namespace Lordetro.Em2s.Configuration.Common
 {
