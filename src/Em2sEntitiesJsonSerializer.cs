@@ -138,7 +138,7 @@ namespace Lordetro.Em2s.Configuration.Common
 				var properties = base.CreateProperties(type, memberSerialization).ToList();
 
 				//include le proprietà di sistema - consentendo la serializzione di queste proprietà da parte del client (Important update fields).
-				foreach (var property in properties.Where(property => Em2sContractResolver.SystemProperties.Contains(property.PropertyName)))
+				foreach (var property in properties.Where(property => Em2sContractResolver.SystemProperties.Contains(property.UnderlyingName)))
 				{
 					property.Ignored = false;
 				}

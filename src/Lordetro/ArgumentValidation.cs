@@ -16,9 +16,7 @@ namespace Lordetro
         /// <param name="parameterName">The parameter name.</param>
         public static void ContainsNoneNull<T>(IEnumerable<T> values, string parameterName)
         {
-            // The collection itself is checked under the fixed name "values", not parameterName,
-            // so a null collection reports "values".
-            IsNotNull(values, "values");
+            IsNotNull(values, parameterName);
             foreach (var value in values)
             {
                 // The exception's message slot receives the text here, so ParamName is the full
