@@ -28,4 +28,61 @@ public class LongRunningQueueTests
         Assert.Equal("done", finished.Results);
         Assert.Null(finished.Error);
     }
+
+    [Fact]
+    public void AFailingActionGivesFaultWithTheExceptionText()
+    {
+        using var queue = new LongRunningQueue(NullLogger<LongRunningQueue>.Instance);
+        void Fail(ILongRunningOperationContext context) => throw new InvalidOperationException("Broken model");
+        var job = queue.Execute(Fail);
+
+        var results = WaitUntilDone<object>(queue, job.Id);
+
+        Assert.Equal(LongRunningOperationState.Fault, results.State);
+        Assert.Contains("Broken model", results.Error);
+    }
+
+    [Fact]
+    public void AnUnknownIdGivesJobNotFound()
+    {
+        using var queue = new LongRunningQueue(NullLogger<LongRunningQueue>.Instance);
+
+        var results = queue.Wait<object>(Guid.NewGuid());
+
+        Assert.Equal(LongRunningOperationState.Fault, results.State);
+        Assert.Equal("Job not found", results.Progress.Operation);
+    }
+
+    [Fact]
+    public void AFinishedJobIsDroppedTaskTTLAfterTheWaitThatSawItFinish()
+    {
+        using var queue = new LongRunningQueue(NullLogger<LongRunningQueue>.Instance, TimeSpan.FromMilliseconds(200));
+        var job = queue.Execute(context => (object)7);
+
+        Assert.Equal(7, WaitUntilDone<int>(queue, job.Id).Results);
+
+        Thread.Sleep(2000);
+        Assert.Equal("Job not found", queue.Wait<int>(job.Id).Progress.Operation);
+    }
+
+    [Fact]
+    public void ADisposedQueueThrows()
+    {
+        var queue = new LongRunningQueue(NullLogger<LongRunningQueue>.Instance);
+        queue.Dispose();
+
+        Assert.Throws<ObjectDisposedException>(() => queue.Execute(context => null));
+        Assert.Throws<ObjectDisposedException>(() => queue.Wait<object>(Guid.NewGuid()));
+    }
+
+    private static LongRunningJobResults<T> WaitUntilDone<T>(LongRunningQueue queue, Guid id)
+    {
+        var results = queue.Wait<T>(id);
+        while (results.State == LongRunningOperationState.Running)
+        {
+            results = queue.Wait<T>(id);
+        }
+
+        return results;
+    }
 }
