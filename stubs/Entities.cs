@@ -42,7 +42,6 @@ public abstract class EntityBase : IEntityBase
 
 public interface IEntityReference
 {
-    Guid Id { get; }
 }
 
 public class EntityReference : IEntityReference
