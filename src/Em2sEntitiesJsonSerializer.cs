@@ -220,7 +220,7 @@ namespace Lordetro.Em2s.Configuration.Common
 				//object may be serialized as value
 				if (reader.TokenType == JsonToken.Null)
 					return null;
-				if (objectType.IsPrimitive || objectType.IsValueType || objectType == typeof(string) || objectType == typeof(Guid?) || objectType == typeof(Guid) || objectType == typeof(WcfNullable<Guid>) || objectType == typeof(byte[]))
+				if (objectType.IsPrimitive || objectType.IsValueType || objectType == typeof(string) || objectType == typeof(Guid?) || objectType == typeof(Guid) || objectType == typeof(WcfNullable<Guid>) || objectType == typeof(byte[]) || (objectType == typeof(object) && reader.TokenType != JsonToken.StartObject))
 					return this.defaultJsonSerializer.Deserialize(reader, objectType);
 
 				//Collezione: si instanzia il tipo e si creano gli elementi

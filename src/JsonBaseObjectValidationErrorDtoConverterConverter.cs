@@ -17,7 +17,7 @@ namespace Lordetro.Em2s.Configuration.Common
 
             // A missing "discriminator" field makes this throw, because the value is read as an
             // int.
-            var discriminator = (ObjectValidationErrorDtoDiscriminator)jObject["discriminator"].Value<int>();
+            var discriminator = (ObjectValidationErrorDtoDiscriminator)jObject.GetValue("discriminator", StringComparison.OrdinalIgnoreCase).Value<int>();
             switch (discriminator)
             {
                 case ObjectValidationErrorDtoDiscriminator.Collection:

@@ -2,6 +2,7 @@ using System.Text.Json;
 using Newtonsoft.Json;
 using RallavikSystems.Em2s;
 using RallavikSystems.Em2s.Configuration;
+using RallavikSystems.Em2s.Geography;
 using static RallavikSystems.Em2s.ObjectValidationErrorType;
 
 namespace Lordetro.Em2s.Configuration.Common.Tests;
@@ -66,10 +67,13 @@ public class ValidationResultsTests
     public void AnEntityResultGivesTheResultsOfItsEntity()
     {
         var site = new Site { Id = Guid.NewGuid(), Name = "North" };
+        var serializer = new Em2sEntitiesJsonSerializer(Site.Metadata, new TextGeometryServices());
 
-        var results = new EntityResult(site, Results(site.Id).ToDto()).ConvertToObjectValidationResults();
+        var read = serializer.ReadJson<EntityResult>(serializer.WriteJson(new EntityResult(site, Results(site.Id).ToDto())));
+        var results = read.ConvertToObjectValidationResults();
 
         Assert.Equal((site.Id, "North", 4), (results.ObjectId, results.ObjectName, results.Errors.Count));
+        Assert.Equal("Nor", Assert.IsType<PropertyObjectValidationError>(results.Errors[0]).SuggestedValue);
         Assert.IsType<CollectionValidationError>(results.Errors[2]);
         Assert.Null(((EntityResult)null).ConvertToObjectValidationResults());
     }
@@ -79,11 +83,11 @@ public class ValidationResultsTests
     {
         var errors = Results(Guid.NewGuid()).ToDto().Errors;
 
-        var json = System.Text.Json.JsonSerializer.Serialize(errors, new JsonSerializerOptions(JsonSerializerDefaults.Web));
+        var json = System.Text.Json.JsonSerializer.Serialize(errors);
 
-        Assert.Contains("\"propertyName\":\"shortName\"", json);
-        Assert.Contains("\"objectName\":\"Address\"", json);
-        Assert.Contains("\"index\":2", json);
+        Assert.Contains("\"PropertyName\":\"shortName\"", json);
+        Assert.Contains("\"ObjectName\":\"Address\"", json);
+        Assert.Contains("\"Index\":2", json);
         var read = JsonConvert.DeserializeObject<BaseObjectValidationErrorDto[]>(json);
         Assert.Equal(errors.Select(e => e.GetType()), read.Select(e => e.GetType()));
         Assert.Equal("Nor", ((PropertyObjectValidationErrorDto)read[0]).SuggestedValue);
