@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Newtonsoft.Json;
 using RallavikSystems.Em2s;
 using RallavikSystems.Em2s.Configuration;
