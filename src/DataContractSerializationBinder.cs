@@ -1,5 +1,7 @@
+using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;
+using System.Linq;
 using System.Reflection;
 using RallavikSystems.Em2s;
 using RallavikSystems.Em2s.Metadata;
@@ -52,9 +54,21 @@ namespace Lordetro.Em2s.Configuration.Common
 			if (tm != null)
 				return tm.ClrType;
 
-	        return string.IsNullOrEmpty(assemblyName)
+	        var type = string.IsNullOrEmpty(assemblyName)
 		        ? ReflectionHelper.GetType(typeName, true)
 		        : ReflectionHelper.GetType(typeName + ", " + assemblyName, true);
+	        if (!IsKnownType(type))
+		        throw new JsonSerializationException($"Type '{typeName}' is neither in the model nor in this library or its framework.");
+	        return type;
         }
+
+        /// <summary>
+        /// A type outside the model is known only in this library or its framework, and only over
+        /// known types or plain values.
+        /// </summary>
+        private bool IsKnownType(Type type) =>
+	        type.IsValueType || type == typeof(string) || modelMetadata.GetTypeMetadata(type) != null
+	        || ((type.Assembly == typeof(DataContractSerializationBinder).Assembly || type.Assembly == typeof(EntityBase).Assembly)
+		        && type.GenericTypeArguments.All(IsKnownType));
     }
 }

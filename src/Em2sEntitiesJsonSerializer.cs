@@ -300,7 +300,7 @@ namespace Lordetro.Em2s.Configuration.Common
 				var typeName = (string)jObject.GetValue("$type", StringComparison.OrdinalIgnoreCase);
 				var meta = this.modelMetadata.GetTypeMetadata(typeName);
 
-				var resolvedType = meta == null ? ReflectionHelper.GetType(typeName, true) : meta.ClrType;
+				var resolvedType = meta == null ? serializer.SerializationBinder.BindToType(null, typeName) : meta.ClrType;
 				if (resolvedType == null || !objectType.IsAssignableFrom(resolvedType))
 					throw new JsonSerializationException($"Type specified in JSON '{typeName}' is not compatible with '{objectType.FullName}'.");
 

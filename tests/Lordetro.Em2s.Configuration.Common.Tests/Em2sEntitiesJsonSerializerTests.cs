@@ -86,5 +86,6 @@ public class Em2sEntitiesJsonSerializerTests
         Assert.Throws<JsonReaderException>(() => serializer.ReadJson<EntityBase>("{\"name\":\"North\"}"));
         var deviceJson = serializer.WriteJson(new Device { Id = Guid.NewGuid() });
         Assert.Throws<JsonSerializationException>(() => serializer.ReadJson<Site>(deviceJson));
+        Assert.Throws<JsonSerializationException>(() => serializer.ReadJson<EntityQueryDto>("{\"properties\":[{\"value\":{\"$type\":\"System.UriBuilder\"}}]}"));
     }
 }
