@@ -82,8 +82,8 @@ namespace Lordetro.Em2s.Configuration.Common
                 default:
                     // The base type and plain object errors are written with the
                     // ObjectValidationErrorDto contract, which serializes them by that type and
-                    // not by this converter.
-                    JsonSerializer.Serialize(writer, value, typeof(ObjectValidationErrorDto), options);
+                    // not by this converter; a base instance is first copied into a plain error.
+                    JsonSerializer.Serialize(writer, value as ObjectValidationErrorDto ?? new ObjectValidationErrorDto { Type = value.Type, DisplayName = value.DisplayName, Message = value.Message }, typeof(ObjectValidationErrorDto), options);
                     break;
             }
         }

@@ -100,5 +100,6 @@ public class ValidationResultsTests
         var read = JsonConvert.DeserializeObject<BaseObjectValidationErrorDto>("{\"discriminator\":9,\"message\":\"Odd\"}");
 
         Assert.Equal((typeof(BaseObjectValidationErrorDto), "Odd"), (read.GetType(), read.Message));
+        Assert.Contains("\"Message\":\"Odd\"", System.Text.Json.JsonSerializer.Serialize(read));
     }
 }
