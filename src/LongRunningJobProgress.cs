@@ -15,8 +15,8 @@ public sealed class LongRunningJobProgress
     }
 
     [DataMember]
-    public decimal Value { get; }
+    public decimal Value { get; private set; }
 
     [DataMember]
-    public string Operation { get; }
+    public string Operation { get; private set; }
 }

@@ -81,7 +81,7 @@ public sealed class LongRunningQueue : IDisposable
                             // The job is kept for taskTTL, 1 minute by default, so the client may
                             // query several times.
                             await Task.Delay(taskTTL);  // Wait some time to client may make several queries
-                            if (this.tasks.TryRemove(id, out var task))
+                            if (this.tasks?.TryRemove(id, out var task) == true)
                             {
                                 task.Dispose();
                             }
@@ -190,9 +190,10 @@ public sealed class LongRunningQueue : IDisposable
                 this.lastWaitQuery = this.lastProgressEventChanges;
                 this.progressEvent.Reset();
             }
-            else
+            else if (this.task?.IsCompleted == false)
             {
-                // Blocks until progress is reported, the task ends, or the timeout passes.
+                // Blocks until progress is reported, the task ends, or the timeout passes; a job
+                // that has already ended returns at once.
                 this.progressEvent.WaitOne(timeout);
                 this.lastWaitQuery = DateTime.Now;
             }

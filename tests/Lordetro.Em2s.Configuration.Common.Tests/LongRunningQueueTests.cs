@@ -1,3 +1,4 @@
+using System.Runtime.Serialization;
 using Microsoft.Extensions.Logging.Abstractions;
 using RallavikSystems.Em2s;
 
@@ -27,6 +28,17 @@ public class LongRunningQueueTests
         Assert.Equal(LongRunningOperationState.Finished, finished.State);
         Assert.Equal("done", finished.Results);
         Assert.Null(finished.Error);
+
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        Assert.Equal(LongRunningOperationState.Finished, queue.Wait<string>(job.Id).State);
+        Assert.True(watch.Elapsed < TimeSpan.FromSeconds(5));
+
+        var contract = new DataContractSerializer(typeof(LongRunningJobResults<string>));
+        using var stream = new MemoryStream();
+        contract.WriteObject(stream, finished);
+        stream.Position = 0;
+        var sent = (LongRunningJobResults<string>)contract.ReadObject(stream);
+        Assert.Equal((40m, "Loading", "done"), (sent.Progress.Value, sent.Progress.Operation, sent.Results));
     }
 
     [Fact]
