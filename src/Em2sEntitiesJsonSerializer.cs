@@ -241,11 +241,11 @@ namespace Lordetro.Em2s.Configuration.Common
 					}
 					else if (objectType.IsGenericType && oGenericTypeDefinition.Name.Contains(Em2sEntitiesJsonSerializer.EntityCollection))
 					{
-						var g = objectType.GenericTypeArguments?.First();
+						var entityType = objectType.GenericTypeArguments?.First();
 						IList collection;
-						if (g != null)
+						if (entityType != null)
 						{
-							var type = typeof(EntityReference<>).MakeGenericType(g);
+							var type = typeof(EntityReference<>).MakeGenericType(entityType);
 							collection = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
 						}
 						else

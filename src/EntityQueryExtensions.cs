@@ -35,7 +35,7 @@ namespace Lordetro.Em2s.Configuration.Common
             {
                 // Any operator other than Contains collapses to UseContainsOperator false, so only
                 // Contains survives the round trip.
-                var query2 = from p in entityCriteria.Properties
+                var properties = from p in entityCriteria.Properties
                              select new EntityQueryPropertyDto
                              {
                                  Name = p.Name,
@@ -43,7 +43,7 @@ namespace Lordetro.Em2s.Configuration.Common
                                  Value = p.Value
                              };
 
-                query.Properties = query2.ToArray();
+                query.Properties = properties.ToArray();
             }
 
             return query;

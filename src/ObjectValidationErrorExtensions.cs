@@ -18,8 +18,8 @@ namespace Lordetro.Em2s.Configuration.Common
                     return null;
                 case CollectionValidationError collectionError:
                     return new CollectionValidationErrorDto(collectionError);
-                case PropertyObjectValidationError innerError:
-                    return new PropertyObjectValidationErrorDto(innerError);
+                case PropertyObjectValidationError propertyError:
+                    return new PropertyObjectValidationErrorDto(propertyError);
                 case InnerObjectValidationError innerObjectError:
                     return new InnerObjectValidationErrorDto(innerObjectError);
                 default:
