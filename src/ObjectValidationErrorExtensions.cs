@@ -93,10 +93,10 @@ namespace Lordetro.Em2s.Configuration.Common
         }
 
         public static CollectionElementValidationError ToClientObject(
-            this CollectionElementValidationErrorDto elementValidationError)
+            this CollectionElementValidationErrorDto elementValidationErrorDto)
         {
-            return new CollectionElementValidationError(elementValidationError.Index,
-                elementValidationError.Error?.ConvertToObjectValidationErrors());
+            return new CollectionElementValidationError(elementValidationErrorDto.Index,
+                elementValidationErrorDto.Error?.ConvertToObjectValidationErrors());
         }
 
         /// <summary>
@@ -104,28 +104,28 @@ namespace Lordetro.Em2s.Configuration.Common
         /// makes the cast yield null and the branch throw.
         /// </summary>
         public static ObjectValidationError ConvertToObjectValidationErrors(
-            this BaseObjectValidationErrorDto objectValidationResultsDto)
+            this BaseObjectValidationErrorDto validationErrorDto)
         {
-            switch (objectValidationResultsDto.Discriminator)
+            switch (validationErrorDto.Discriminator)
             {
                 case ObjectValidationErrorDtoDiscriminator.Collection:
-                    var collection = objectValidationResultsDto as CollectionValidationErrorDto;
+                    var collection = validationErrorDto as CollectionValidationErrorDto;
                     return new CollectionValidationError(
                         collection.Errors.Select(p => p.ToClientObject()),
                         collection.PropertyName, collection.DisplayName);
                 case ObjectValidationErrorDtoDiscriminator.Property:
-                    var property = objectValidationResultsDto as PropertyObjectValidationErrorDto;
-                    return new PropertyObjectValidationError(property!.Type, property.Message, property.PropertyName,
+                    var property = validationErrorDto as PropertyObjectValidationErrorDto;
+                    return new PropertyObjectValidationError(property.Type, property.Message, property.PropertyName,
                         property.DisplayName, property.SuggestedValue);
                 case ObjectValidationErrorDtoDiscriminator.InnerObject:
-                    var innerObject = objectValidationResultsDto as InnerObjectValidationErrorDto;
+                    var innerObject = validationErrorDto as InnerObjectValidationErrorDto;
                     // Nested errors are converted eagerly, and the object name is not passed back.
                     return new InnerObjectValidationError(
                         innerObject.Errors.Select(p => p.ConvertToObjectValidationErrors()).ToArray(), null,
                         innerObject.PropertyName, innerObject.DisplayName);
                 case ObjectValidationErrorDtoDiscriminator.Object:
                 default:
-                    return new ObjectValidationError(objectValidationResultsDto.Type, objectValidationResultsDto.Message);
+                    return new ObjectValidationError(validationErrorDto.Type, validationErrorDto.Message);
             }
         }
 
