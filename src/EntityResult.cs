@@ -6,7 +6,7 @@ namespace Lordetro.Em2s.Configuration.Common;
 /// <summary>
 /// The contract name and namespace form the wire identity; changing them breaks existing clients.
 /// </summary>
-[DataContract(Name = "EntityResult", Namespace = "http://schemas.ondeosystems.com/configuration/1.0.0")]
+[DataContract(Name = "EntityResult", Namespace = Consts.DataContractNamespace)]
 public class EntityResult
 {
     public EntityResult(EntityBase entity)

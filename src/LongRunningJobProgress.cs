@@ -5,7 +5,7 @@ namespace Lordetro.Em2s.Configuration.Common;
 /// <summary>
 /// Snapshot of job progress; Operation describes the current step.
 /// </summary>
-[DataContract(Name = "LongRunningJobProgress", Namespace = "http://schemas.ondeosystems.com/configuration/1.0.0")]
+[DataContract(Name = "LongRunningJobProgress", Namespace = Consts.DataContractNamespace)]
 public sealed class LongRunningJobProgress
 {
     public LongRunningJobProgress(decimal value, string operation)

@@ -3,7 +3,7 @@ using RallavikSystems.Em2s;
 
 namespace Lordetro.Em2s.Configuration.Common;
 
-[DataContract(Name = "LongRunningJobResults", Namespace = "http://schemas.ondeosystems.com/configuration/1.0.0")]
+[DataContract(Name = "LongRunningJobResults", Namespace = Consts.DataContractNamespace)]
 public class LongRunningJobResults<T>
 {
     public LongRunningJobResults()

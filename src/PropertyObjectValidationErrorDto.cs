@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace Lordetro.Em2s.Configuration.Common
 {
 	[DataContract(Name = "PropertyObjectValidationErrorDto",
-		Namespace = "http://schemas.ondeosystems.com/configuration/1.0.0")]
+		Namespace = Consts.DataContractNamespace)]
 	public class PropertyObjectValidationErrorDto : ObjectValidationErrorDto
 	{
 		public PropertyObjectValidationErrorDto() { }
